@@ -1,5 +1,5 @@
 using ZalleVia;
-using ZalleVia.Consts;
+using static ZalleVia.Consts;
 using ZalleVia.DB;
 using ZalleVia.Entities;
 using ZalleVia.Interfaces;
@@ -12,7 +12,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using static ZalleVia.Consts.EW;
+using static ZalleVia.Consts.ExportCodes;
 using static ZalleVia.Extensions;
 using static ZalleVia.Utils.String;
 using static ZalleVia.Utils.StringList;
@@ -568,7 +568,7 @@ namespace GoNetEksport
 
             // Rejects running under the local SYSTEM account by comparing the user name after the
             // domain part.
-            if (System.Security.Principal.WindowsIdentity.GetCurrent().Name.Split('\\').Last() == "SYSTEM")
+            if (OperatingSystem.IsWindows() && System.Security.Principal.WindowsIdentity.GetCurrent().Name.Split('\\').Last() == "SYSTEM")
             {
                 L.Error("Usługa GoNet nie może działać na koncie systemowym!");
                 return false;
