@@ -83,7 +83,7 @@ public class EksportTests
     public void UstawieniaZleceniaDotyczaTylkoTegoZlecenia()
     {
         using var db = Baza.Polacz();
-        int konf = db.Konfiguracja(0, out _);
+        int konf = db.Konfiguracja(2, out _);
         int k = db.Dodaj("KONTRAHENT", ("KOD", "S" + konf), ("NAZWA", "Firma"));
         int t = db.Dodaj("TOWARY", ("KOD", "S" + konf), ("NAZWA", "Towar"));
         int[] zamowienia = new int[2];
@@ -95,10 +95,13 @@ public class EksportTests
             zlecenia[i] = db.Zlecenie(konf, 1, i == 0 ? "ZAMHEAD_IGNORUJ_STAN_GONET=1" : null, (52, zamowienia[i]));
         }
 
+        int przed = Wiadomosci(db, "eksport zawiera ostrzeżenia");
+
         Assert.Equal(3, Baza.Eksportuj(konf));
 
         Assert.Equal(2, Status(db, "EKSPHEAD", zlecenia[0]));
         Assert.Equal(3, Status(db, "EKSPHEAD", zlecenia[1]));
+        Assert.Equal(przed + 1, Wiadomosci(db, "eksport zawiera ostrzeżenia"));
     }
 
     [Fact]
