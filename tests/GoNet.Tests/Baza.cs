@@ -12,6 +12,9 @@ public static class Baza
 {
     public static readonly string Sciezka = Environment.GetEnvironmentVariable("GONET_DB") ?? "/var/lib/firebird/3.0/data/gonet.fdb";
 
+    private static IDbDataParameter[] Parametry(GoNetEksportDb db, (string, object)[] p) =>
+        p.Select(x => db.P(x.Item1, x.Item2)).ToArray();
+
     public static GoNetEksportDb Polacz()
     {
         var db = new GoNetEksportDb { Name = Sciezka };
@@ -23,7 +26,7 @@ public static class Baza
     public static int Dodaj(this GoNetEksportDb db, string tabela, params (string, object)[] p)
     {
         db.ExecuteNonQuery($"INSERT INTO {tabela} ({string.Join(", ", p.Select(x => x.Item1))}) VALUES ({string.Join(", ", p.Select(x => "@" + x.Item1))}) RETURNING ID",
-            out var output, p.Select(x => db.P(x.Item1, x.Item2)).Append(db.PO("ID")).ToArray());
+            out var output, [.. Parametry(db, p), db.PO("ID")]);
         return Convert.ToInt32(output["ID"]);
     }
 
@@ -53,12 +56,12 @@ public static class Baza
 
     public static T Wartosc<T>(this GoNetEksportDb db, string sql, params (string, object)[] p)
     {
-        return db.GetScalar<T>(sql, default, p.Select(x => db.P(x.Item1, x.Item2)).ToArray());
+        return db.GetScalar<T>(sql, default, Parametry(db, p));
     }
 
     public static DataTable Tabela(this GoNetEksportDb db, string sql, params (string, object)[] p)
     {
-        db.GetDataTable(sql, out DataTable t, p.Select(x => db.P(x.Item1, x.Item2)).ToArray());
+        db.GetDataTable(sql, out DataTable t, Parametry(db, p));
         return t;
     }
 }

@@ -8,6 +8,9 @@ public class EksportTests
     private static int Status(GoNetEksport.GoNetEksportDb db, string tabela, int id) =>
         db.Wartosc<int>($"SELECT STATUS FROM {tabela} WHERE ID = @ID", ("ID", id));
 
+    private static IEnumerable<int> StatusyPozycji(GoNetEksport.GoNetEksportDb db, int ideksphead) =>
+        db.Tabela("SELECT STATUS FROM EKSPDETAIL WHERE IDEKSPHEAD = @H ORDER BY ID", ("H", ideksphead)).Rows.Cast<DataRow>().Select(r => (int)r[0]);
+
     private static int Wiadomosci(GoNetEksport.GoNetEksportDb db, string temat) =>
         db.Wartosc<int>("SELECT COUNT(*) FROM WIADOMOSCHEAD WHERE IDODBIORCY = 7 AND TEMAT LIKE @T", ("T", "%" + temat + "%"));
 
@@ -26,7 +29,7 @@ public class EksportTests
         Assert.Equal(0, Baza.Eksportuj(konf));
 
         Assert.Equal(2, Status(db, "EKSPHEAD", h));
-        Assert.Equal(new[] { 2, 2, 2, 2 }, db.Tabela("SELECT STATUS FROM EKSPDETAIL WHERE IDEKSPHEAD = @H ORDER BY ID", ("H", h)).Rows.Cast<DataRow>().Select(r => (int)r[0]));
+        Assert.Equal(new[] { 2, 2, 2, 2 }, StatusyPozycji(db, h));
         Assert.Equal("ZS/1", db.Wartosc<string>("SELECT NUMEREXX FROM ZAMHEAD WHERE ID = @ID", ("ID", z)));
         Assert.Equal(3, db.Wartosc<int>("SELECT COUNT(*) FROM IMPEKSP WHERE IDSYSTEMOUT = 13 AND ((IDTABELI = 25 AND IDREKORDU = @K) OR (IDTABELI = 42 AND IDREKORDU = @T) OR (IDTABELI = 52 AND IDREKORDU = @Z))", ("K", k), ("T", t), ("Z", z)));
         Assert.Single(Directory.GetFiles(Path.Combine(katalog, "faktury")));
@@ -74,7 +77,7 @@ public class EksportTests
         Assert.Equal(1, Baza.Eksportuj(konf));
         db.UsunBlokade(blokada);
 
-        Assert.Equal(new[] { 8, 5, 5, 5, 3, 6 }, db.Tabela("SELECT STATUS FROM EKSPDETAIL WHERE IDEKSPHEAD = @H ORDER BY ID", ("H", h)).Rows.Cast<DataRow>().Select(r => (int)r[0]));
+        Assert.Equal(new[] { 8, 5, 5, 5, 3, 6 }, StatusyPozycji(db, h));
         Assert.Equal(4, Status(db, "EKSPHEAD", h));
         Assert.Equal(przed + 1, Wiadomosci(db, "eksport zawiera błędy"));
     }
