@@ -108,6 +108,22 @@ public class EksportTests
     }
 
     [Fact]
+    public void ZablokowanyRekordKonczySieOstrzezeniem()
+    {
+        using var db = Baza.Polacz();
+        int konf = db.Konfiguracja(0, out _);
+        int t = db.Dodaj("TOWARY", ("KOD", "L" + konf), ("NAZWA", "Towar"));
+        Assert.True(db.ZalozBlokade(42, t, 3, out _, out int blokada));
+        int h = db.Zlecenie(konf, 1, null, (42, t));
+
+        Assert.Equal(3, Baza.Eksportuj(konf));
+        db.UsunBlokade(blokada);
+
+        Assert.Equal(new[] { 6 }, StatusyPozycji(db, h));
+        Assert.Equal(3, Status(db, "EKSPHEAD", h));
+    }
+
+    [Fact]
     public void ParametryWywolaniaSaSprawdzane()
     {
         Assert.Equal(1, new GoNetEksport.Program().Run([$"-dbpath={Baza.Sciezka}"]));

@@ -69,8 +69,16 @@ namespace GoNetConsole
         /// </summary>
         public bool ZalozBlokade(int idtabeli, int idrekordu, int idoperatora, out string blokista, out int blokada)
         {
-            blokista = "";
+            string Blokista() => GetScalar("SELECT COALESCE(KTO, '') FROM BLOKADY WHERE IDTABELI = @IDTABELI AND IDREKORDU = @IDREKORDU", (string)null,
+                P("IDTABELI", idtabeli), P("IDREKORDU", idrekordu));
             blokada = -1;
+            // Looked up first, so a held record is not an insert that Db logs as an error.
+            blokista = Blokista();
+            if (blokista != null)
+            {
+                return false;
+            }
+            blokista = "";
             try
             {
                 ExecuteNonQuery("INSERT INTO BLOKADY (IDTABELI, IDREKORDU, IDOPERATORA, KTO) VALUES (@IDTABELI, @IDREKORDU, @IDOPERATORA, @KTO) RETURNING ID",
@@ -81,8 +89,8 @@ namespace GoNetConsole
             }
             catch (FbException)
             {
-                blokista = GetScalar<string>("SELECT KTO FROM BLOKADY WHERE IDTABELI = @IDTABELI AND IDREKORDU = @IDREKORDU", "",
-                    P("IDTABELI", idtabeli), P("IDREKORDU", idrekordu));
+                // taken by another between the look-up and the insert
+                blokista = Blokista() ?? "";
                 return false;
             }
         }
