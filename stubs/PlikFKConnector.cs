@@ -8,16 +8,19 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using ZalleVia.Interfaces;
 
 namespace GoNetEksport
 {
     public class PlikFKConnector : FKConnector
     {
         private readonly string katalog;
+        private readonly ILogger logger;
 
-        public PlikFKConnector(string katalog)
+        public PlikFKConnector(string katalog, ILogger logger)
         {
             this.katalog = katalog;
+            this.logger = logger;
         }
 
         public override bool Connect()
@@ -27,6 +30,18 @@ namespace GoNetEksport
 
         public override void Disconnect()
         {
+        }
+
+        /// <summary>
+        /// Logs the folder and how many records of each kind it holds, one kind to a line.
+        /// </summary>
+        public override void OnTest()
+        {
+            logger.Info($"katalog: {katalog}");
+            foreach (string dir in Directory.GetDirectories(katalog).Order())
+            {
+                logger.Info($"{Path.GetFileName(dir)}: {Directory.GetFiles(dir, "*.json").Length}");
+            }
         }
 
         private record Zapis(int Id, string ExxKod, string Kod, JsonElement Dane);

@@ -28,7 +28,7 @@ namespace GoNetEksport
                 L.Error(Consts.ExportCodes.LOG_NIE_PODANO_SCIEZKI);
                 return null;
             }
-            return new PlikFKConnector(Ekspkonf.Sciezka);
+            return new PlikFKConnector(Ekspkonf.Sciezka, L);
         }
 
         public override void OnLogEkspkonf()

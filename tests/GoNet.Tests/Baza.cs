@@ -49,9 +49,9 @@ public static class Baza
         return id;
     }
 
-    public static int Eksportuj(int idekspkonf)
+    public static int Eksportuj(int idekspkonf, params string[] przelaczniki)
     {
-        return new Program().Run([$"-dbpath={Sciezka}", $"-ekspkonf.id={idekspkonf}"]);
+        return new Program().Run([$"-dbpath={Sciezka}", $"-ekspkonf.id={idekspkonf}", .. przelaczniki]);
     }
 
     public static T Wartosc<T>(this GoNetEksportDb db, string sql, params (string, object)[] p)

@@ -124,6 +124,29 @@ public class EksportTests
     }
 
     [Fact]
+    public void PustaKolejkaKonczyPraceAleTrybTestowyIdzieDalej()
+    {
+        using var db = Baza.Polacz();
+        int konf = db.Konfiguracja(0, out string katalog);
+        Directory.CreateDirectory(Path.Combine(katalog, "kontrahenci"));
+        var wyjscie = new StringWriter();
+        var konsola = Console.Out;
+        Console.SetOut(wyjscie);
+        try
+        {
+            Assert.Equal(0, Baza.Eksportuj(konf));
+            Assert.Contains("Brak zleceń do eksportu", wyjscie.ToString());
+            Assert.DoesNotContain("kontrahenci: 0", wyjscie.ToString());
+            Assert.Equal(0, Baza.Eksportuj(konf, "-test"));
+            Assert.Contains("kontrahenci: 0", wyjscie.ToString());
+        }
+        finally
+        {
+            Console.SetOut(konsola);
+        }
+    }
+
+    [Fact]
     public void ParametryWywolaniaSaSprawdzane()
     {
         Assert.Equal(1, new GoNetEksport.Program().Run([$"-dbpath={Baza.Sciezka}"]));
