@@ -147,6 +147,21 @@ public class EksportTests
     }
 
     [Fact]
+    public void KonfiguracjaJestSprawdzana()
+    {
+        using var db = Baza.Polacz();
+        foreach (var (kolumna, wartosc) in new (string, object)[] { ("IDSYSTEMOUT", 12), ("SCIEZKA", "/tmp/brak-" + Guid.NewGuid()), ("DODATKOWE", "INNE=1"), ("DODATKOWE", "IDKONFIMPORT=999999") })
+        {
+            int zla = db.Konfiguracja(0, out _);
+            db.ExecuteNonQuery($"UPDATE EKSPKONF SET {kolumna} = @W WHERE ID = @ID", db.P("W", wartosc), db.P("ID", zla));
+            int h = db.Zlecenie(zla, 1, null, (25, db.Dodaj("KONTRAHENT", ("KOD", "C" + zla), ("NAZWA", "Firma"))));
+
+            Assert.Equal(1, Baza.Eksportuj(zla));
+            Assert.Equal(0, Status(db, "EKSPHEAD", h));
+        }
+    }
+
+    [Fact]
     public void ParametryWywolaniaSaSprawdzane()
     {
         Assert.Equal(1, new GoNetEksport.Program().Run([$"-dbpath={Baza.Sciezka}"]));

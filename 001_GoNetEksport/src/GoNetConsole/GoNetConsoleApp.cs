@@ -163,7 +163,7 @@ namespace GoNetConsole
 
         public void ListHelpParam(string name, bool required, string text, string example)
         {
-            Console.WriteLine($"  -{name}{(string.IsNullOrEmpty(example) ? "" : "=" + example),-50} {text}{(required ? " (wymagany)" : "")}");
+            Console.WriteLine($"  {"-" + name + (string.IsNullOrEmpty(example) ? "" : "=" + example),-50} {text}{(required ? " (wymagany)" : "")}");
         }
 
         /// <summary>
