@@ -260,19 +260,20 @@ namespace GoNetEksport
 
         /// <summary>
         /// Merges two "key=value" line lists, and values from the second list win. For example,
-        /// "A=1\nB=2" merged with "B=5\nC=7" gives "A=1", "B=5", "C=7". Lines of the second list
-        /// that do not split into exactly two parts are skipped. Every line of the first list must
-        /// contain '=' and no key may repeat there, or ToDictionary throws.
+        /// "A=1\nB=2" merged with "B=5\nC=7" gives "A=1", "B=5", "C=7". Each line splits at its first
+        /// '=', so a value may itself hold '='. Lines of the second list with no '=' are skipped.
+        /// Every line of the first list must contain '=' and no key may repeat there, or
+        /// ToDictionary throws.
         /// </summary>
         static string UpdateDodatkowe(string ekspkonf, string eksphead)
         {
             string[] lines1 = ekspkonf.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             string[] lines2 = eksphead.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
-            var dictionary = lines1.ToDictionary(line => line.Split('=')[0], line => line.Split('=')[1]);
+            var dictionary = lines1.ToDictionary(line => line.Split('=', 2)[0], line => line.Split('=', 2)[1]);
             foreach (string line in lines2)
             {
-                var parts = line.Split('=');
+                var parts = line.Split('=', 2);
                 if (parts.Length == 2)
                 {
                     dictionary[parts[0]] = parts[1];

@@ -108,6 +108,20 @@ public class EksportTests
     }
 
     [Fact]
+    public void UstawieniaZeZnakiemRownosciSaScalaneWCalosci()
+    {
+        using var db = Baza.Polacz();
+        int konf = db.Konfiguracja(0, out _);
+        db.ExecuteNonQuery("UPDATE EKSPKONF SET DODATKOWE = DODATKOWE || @D WHERE ID = @ID", db.P("D", "\nFILTR=A=B"), db.P("ID", konf));
+        db.Zlecenie(konf, 1, "WARUNEK=C=D", (25, db.Dodaj("KONTRAHENT", ("KOD", "R" + konf), ("NAZWA", "Firma"))));
+        var program = new GoNetEksport.Program();
+
+        Assert.Equal(0, program.Run([$"-dbpath={Baza.Sciezka}", $"-ekspkonf.id={konf}"]));
+        Assert.Equal("A=B", program.Ekspkonf.GetParam("FILTR", ""));
+        Assert.Equal("C=D", program.Ekspkonf.GetParam("WARUNEK", ""));
+    }
+
+    [Fact]
     public void ZablokowanyRekordKonczySieOstrzezeniem()
     {
         using var db = Baza.Polacz();
