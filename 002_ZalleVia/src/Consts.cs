@@ -693,9 +693,9 @@ namespace ZalleVia
       public static class ZAMHEAD {
         public static class IDTRANSPORTU {
           public const int ODBIOR_WLASNY = 0;
-          public const int NASZ_TRANSPORT = 0;
-          public const int FIRMA_SPEDYC = 0;
-          public const int INNY = 0;
+          public const int NASZ_TRANSPORT = 1;
+          public const int FIRMA_SPEDYC = 2;
+          public const int INNY = 3;
         }
 
         /// <summary>

@@ -24,6 +24,8 @@ public class ConstsTests
         Assert.Equal(4, FieldValues.IDTRANSPORTU.GET("kurier - odbiorca"));
         Assert.Equal(3, FieldValues.IDTRANSPORTU.GET("Kurier", 3));
         Assert.Equal(-1, FieldValues.IDTRANSPORTU.GET("", 3));
+        Assert.Equal("Nasz transport", FieldValues.IDTRANSPORTU.NAME(FieldValues.ZAMHEAD.IDTRANSPORTU.NASZ_TRANSPORT));
+        Assert.Equal("Inny", FieldValues.IDTRANSPORTU.NAME(FieldValues.ZAMHEAD.IDTRANSPORTU.INNY));
     }
 
     [Fact]

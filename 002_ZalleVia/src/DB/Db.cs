@@ -290,7 +290,9 @@ namespace ZalleVia.DB {
             if (schemaTable != null) {
               if (schemaTable.Rows.Count > 0) {
                 for(int i=0; i<schemaTable.Rows.Count; i++) {
-                  var newColumn = new DataColumn(schemaTable.Rows[i]["ColumnName"].ToString(),
+                  // A repeated name, such as ID from two joined tables, gets its ordinal appended.
+                  var nazwa = schemaTable.Rows[i]["ColumnName"].ToString()!;
+                  var newColumn = new DataColumn(table.Columns.Contains(nazwa) ? nazwa + i : nazwa,
                                                  (Type)schemaTable.Rows[i]["DataType"]
                                                 );
                   // Column constraints are relaxed, so nulls, repeated values and supplied values
