@@ -135,14 +135,14 @@ namespace GoNetEksport
                             {
                                 try
                                 {
-                                    DB.UaktualnijEkspHeadStatus(tran, ideksphead, 4, info, "");
+                                    DB.UaktualnijEkspHeadStatus(tran, ideksphead, FieldValues.EKSPHEAD.STATUS.ZAKONCZONO_E, info, "");
                                     if (Ekspkonf.Opcje.GetBit(EKSPKONF_OPCJE_POWIAD_AUTORA_OSTRZ))
                                     {
-                                        DB.DodajWiadomosc(tran, 1, -1, eksphead.Idoperatora,
+                                        DB.DodajWiadomosc(tran, FieldValues.WIADOMOSCHEAD.IDTYPU.INFORMACJA, -1, eksphead.Idoperatora,
                                             $"Problem przy eksporcie zleconym {eksphead.Data}" +
                                             $" (eksport pominięty)",
                                             $"Niezgodna ilość (lub brak) pozycji do eksportu ({eksphead.Eksphead_cnt}, {eksphead.Ekspdetail_cnt})",
-                                            DateTime.Now, 0);
+                                            DateTime.Now, FieldValues.PRIORYTET.NORMALNY);
                                     }
                                     tran.Commit();
                                 }
@@ -166,14 +166,14 @@ namespace GoNetEksport
                             {
                                 try
                                 {
-                                    DB.UaktualnijEkspHeadStatus(tran, ideksphead, 6, info, "");
+                                    DB.UaktualnijEkspHeadStatus(tran, ideksphead, FieldValues.EKSPHEAD.STATUS.ANULOWANO_T, info, "");
                                     if (Ekspkonf.Opcje.GetBit(EKSPKONF_OPCJE_POWIAD_AUTORA_OSTRZ))
                                     {
-                                        DB.DodajWiadomosc(tran, 1, -1, eksphead.Idoperatora,
+                                        DB.DodajWiadomosc(tran, FieldValues.WIADOMOSCHEAD.IDTYPU.INFORMACJA, -1, eksphead.Idoperatora,
                                             $"Problem przy eksporcie zleconym {eksphead.Data}" +
                                             $" (eksport anulowany)",
                                             $"Przekroczony czas ważności danych do eksportu. Eksport anulowany.",
-                                            DateTime.Now, 0);
+                                            DateTime.Now, FieldValues.PRIORYTET.NORMALNY);
                                     }
                                     tran.Commit();
                                 }
@@ -188,7 +188,7 @@ namespace GoNetEksport
 
                         // Marks the order as in progress outside any transaction, so the mark
                         // stays even if the later status update rolls back.
-                        DB.UaktualnijEkspHeadStatus(null, ideksphead, 1, "", "");
+                        DB.UaktualnijEkspHeadStatus(null, ideksphead, FieldValues.EKSPHEAD.STATUS.EKSPORTOWANE, "", "");
                         int status;
                         string statusinfo = "";
                         string log = "";
@@ -201,7 +201,7 @@ namespace GoNetEksport
                         }
                         catch (Exception ex)
                         {
-                            status = 4;
+                            status = FieldValues.EKSPHEAD.STATUS.ZAKONCZONO_E;
                             statusinfo = statusinfo + " BŁĄD PODCZAS PRZETWARZANIA ZLECENIA: " + ex.Message;
                         }
 
@@ -215,26 +215,26 @@ namespace GoNetEksport
                             {
                                 DB.UaktualnijEkspHeadStatus(tran, ideksphead, status, statusinfo, log);
 
-                                if ((status == 4) && Ekspkonf.Opcje.GetBit(EKSPKONF_OPCJE_POWIAD_AUTORA_BLAD))
+                                if ((status == FieldValues.EKSPHEAD.STATUS.ZAKONCZONO_E) && Ekspkonf.Opcje.GetBit(EKSPKONF_OPCJE_POWIAD_AUTORA_BLAD))
                                 {
-                                    DB.DodajWiadomosc(tran, 1, -1, eksphead.Idoperatora,
+                                    DB.DodajWiadomosc(tran, FieldValues.WIADOMOSCHEAD.IDTYPU.INFORMACJA, -1, eksphead.Idoperatora,
                                         $"Problem przy eksporcie zleconym {eksphead.Data}" +
                                         $" (eksport zawiera błędy)",
                                         $"Przebieg eksportu zawiera błędy. Popraw je i spróbuj ponownie.\n\n" +
                                         $"Przebieg eksportu:\n" +
                                         log,
-                                        DateTime.Now, 1);
+                                        DateTime.Now, FieldValues.PRIORYTET.WYSOKI);
                                 }
 
-                                if ((status == 3) && Ekspkonf.Opcje.GetBit(EKSPKONF_OPCJE_POWIAD_AUTORA_OSTRZ))
+                                if ((status == FieldValues.EKSPHEAD.STATUS.ZAKONCZONO_W) && Ekspkonf.Opcje.GetBit(EKSPKONF_OPCJE_POWIAD_AUTORA_OSTRZ))
                                 {
-                                    DB.DodajWiadomosc(tran, 1, -1, eksphead.Idoperatora,
+                                    DB.DodajWiadomosc(tran, FieldValues.WIADOMOSCHEAD.IDTYPU.INFORMACJA, -1, eksphead.Idoperatora,
                                         $"Problem przy eksporcie zleconym {eksphead.Data}" +
                                         $" (eksport zawiera ostrzeżenia)",
                                         $"Przebieg eksportu zawiera ostrzeżenia. Zapoznaj się z nimi.\n\n" +
                                         $"Przebieg eksportu:\n" +
                                         log,
-                                        DateTime.Now, 0);
+                                        DateTime.Now, FieldValues.PRIORYTET.NORMALNY);
                                 }
 
                                 tran.Commit();
@@ -290,7 +290,7 @@ namespace GoNetEksport
         /// </summary>
         private int PrzetworzEksphead(int ideksphead, out string statusinfo, out string log, Eksphead eksphead = default)
         {
-            int status = 2;
+            int status = FieldValues.EKSPHEAD.STATUS.ZAKONCZONO;
             statusinfo = "";
             log = "";
             Ekspdetail[] ekspdetaile = DB.GetDbEntities<Ekspdetail>(
@@ -309,32 +309,32 @@ namespace GoNetEksport
             foreach (Ekspdetail ekspdetail in ekspdetaile)
             {
                 string info = "";
-                int nrpostatus = 0;
+                int nrpostatus = EKSPDETAIL_STATUS_DO_EKSPORTU;
 
                 // The checks below run in order and do not stop early, so when several apply, the
                 // last matching check sets the status and message. For example, a record that is
                 // both deleted and already linked ends with status 3, not 8.
                 if (string.IsNullOrWhiteSpace(ekspdetail.Rekord_kod))
                 {
-                    nrpostatus = 3;
+                    nrpostatus = EKSPDETAIL_STATUS_BLAD;
                     info = $"brak danych lub nieprawidłowa tabela ({ekspdetail.Idtabeli}, {ekspdetail.Idrekordu})";
                 }
 
                 if ((ekspdetail.Rekord_usuniety == 1) && (Ekspkonf.GetParam("EKSPORTUJ_USUNIETE_REKORDY", "0") != "1"))
                 {
-                    nrpostatus = 8;
+                    nrpostatus = EKSPDETAIL_STATUS_ANULOWANO_USUNIETY;
                     info = $"rekord '{ekspdetail.Rekord_kod}' został usunięty, eksport anulowany";
                 }
 
                 if (ekspdetail.Rekord_iloscpozycji2 == 0)
                 {
-                    nrpostatus = 5;
+                    nrpostatus = EKSPDETAIL_STATUS_ANULOWANO;
                     info = $"rekord '{ekspdetail.Rekord_kod}' gonet://{ekspdetail.Idtabeli}/{ekspdetail.Idrekordu} nie ma pozycji do eksportu, eksport anulowany";
                 }
 
                 if (ekspdetail.Rekord_status > 1)
                 {
-                    nrpostatus = 5;
+                    nrpostatus = EKSPDETAIL_STATUS_ANULOWANO;
                     info = $"rekord '{ekspdetail.Rekord_kod}' gonet://{ekspdetail.Idtabeli}/{ekspdetail.Idrekordu} ma nieprawidłowy status (Anulowany lub Wstrzymany), eksport anulowany";
                 }
 
@@ -342,7 +342,7 @@ namespace GoNetEksport
                 // parameters is "1". The first key found wins.
                 if (!Ekspkonf.GetParamAny("", "ZAMHEAD_IGNORUJ_STAN_GONET", "IGNORUJ_STAN_GONET").Equals("1") && ekspdetail.Rekord_stan > 0)
                 {
-                    nrpostatus = 5;
+                    nrpostatus = EKSPDETAIL_STATUS_ANULOWANO;
                     info = $"rekord '{ekspdetail.Rekord_kod}' gonet://{ekspdetail.Idtabeli}/{ekspdetail.Idrekordu} ma stan inny niż 'Przyjęte', eksport anulowany";
                 }
 
@@ -352,10 +352,10 @@ namespace GoNetEksport
                 // is enabled.
                 if ((!string.IsNullOrEmpty(ekspdetail.Rekord_exxid) && ekspdetail.Rekord_exxid != "-1" || 
                      (!string.IsNullOrEmpty(ekspdetail.Rekord_exxkod) && Ekspkonf.GetParam("EKSPORTUJ_NIEPUSTE_NUMEREXX", "0") != "1")) &&
-                    !((ekspdetail.Idtabeli == 25 && (Ekspkonf.GetParam("KONTRAHENT_AKTUALIZUJ_DANE", "0") == "1" || Ekspkonf.GetParam("AKTUALIZUJ_KONTRAHENTA", "0") == "1")) ||
-                      (ekspdetail.Idtabeli == 42 && Ekspkonf.GetParam("TOWARY_AKTUALIZUJ_DANE", "0") == "1")))
+                    !((ekspdetail.Idtabeli == Tables.KONTRAHENT && (Ekspkonf.GetParam("KONTRAHENT_AKTUALIZUJ_DANE", "0") == "1" || Ekspkonf.GetParam("AKTUALIZUJ_KONTRAHENTA", "0") == "1")) ||
+                      (ekspdetail.Idtabeli == Tables.TOWARY && Ekspkonf.GetParam("TOWARY_AKTUALIZUJ_DANE", "0") == "1")))
                 {
-                    nrpostatus = 3;
+                    nrpostatus = EKSPDETAIL_STATUS_BLAD;
                     info = $"rekord '{ekspdetail.Rekord_kod}' gonet://{ekspdetail.Idtabeli}/{ekspdetail.Idrekordu} jest już powiązany z rekordem w tym systemie zewnętrznym ({ekspdetail.Rekord_exxkod}, {ekspdetail.Rekord_exxid})";
                 }
 
@@ -363,21 +363,21 @@ namespace GoNetEksport
                 // The edit lock is taken only for records that need it and have passed every
                 // check. blokada stays -1 otherwise, and that value is what the finally block
                 // hands to UsunBlokade.
-                if ((nrpostatus == 0) && (ekspdetail.Rekord_blokada == 1))
+                if ((nrpostatus == EKSPDETAIL_STATUS_DO_EKSPORTU) && (ekspdetail.Rekord_blokada == 1))
                 {
                     if (!DB.ZalozBlokade(ekspdetail.Idtabeli, ekspdetail.Idrekordu, -1, out string blokista, out blokada))
                     {
-                        nrpostatus = 6;
+                        nrpostatus = EKSPDETAIL_STATUS_ANULOWANO_BLOKADA;
                         info = $"rekord '{ekspdetail.Rekord_kod}' gonet://{ekspdetail.Idtabeli}/{ekspdetail.Idrekordu} jest w trakcie edycji ({blokista}), eksport anulowany";
                     }
                 }
 
-                if (nrpostatus == 0)
+                if (nrpostatus == EKSPDETAIL_STATUS_DO_EKSPORTU)
                 {
                     // Status 1 marks the row as in progress while the external call runs. The
                     // finally block always overwrites it with the final status, even when an
                     // exception is thrown.
-                    DB.UaktualnijEkspDetailStatus(null, ekspdetail.Id, 1, "", "");
+                    DB.UaktualnijEkspDetailStatus(null, ekspdetail.Id, EKSPDETAIL_STATUS_EKSPORTOWANE, "", "");
                     int exxid = -1;
                     string exxkod = "";
                     try
@@ -390,13 +390,13 @@ namespace GoNetEksport
                         var impeksp = new Dictionary<(int tabelaFrom, int idrekordFrom), (int idrekordTo, string kod)>();
                         switch (ekspdetail.Idtabeli)
                         {
-                            case 25: nrpostatus = EksportujKontrahenta(ekspdetail.Idrekordu, ekspdetail.Rekord_kod, out info, out exxid, out exxkod, impeksp); break;
-                            case 42: nrpostatus = EksportujTowar(ekspdetail.Idrekordu, ekspdetail.Rekord_kod, out info, out exxid, out exxkod, impeksp); break;
-                            case 52: nrpostatus = EksportujZamowienie(ekspdetail.Idrekordu, ekspdetail.Rekord_kod, out info, out exxid, out exxkod, impeksp); break;
-                            case 4: nrpostatus = PobierzFakture(ekspdetail.Idrekordu, ekspdetail.Rekord_kod, out info); break;
+                            case Tables.KONTRAHENT: nrpostatus = EksportujKontrahenta(ekspdetail.Idrekordu, ekspdetail.Rekord_kod, out info, out exxid, out exxkod, impeksp); break;
+                            case Tables.TOWARY: nrpostatus = EksportujTowar(ekspdetail.Idrekordu, ekspdetail.Rekord_kod, out info, out exxid, out exxkod, impeksp); break;
+                            case Tables.ZAMHEAD: nrpostatus = EksportujZamowienie(ekspdetail.Idrekordu, ekspdetail.Rekord_kod, out info, out exxid, out exxkod, impeksp); break;
+                            case Tables.FAKHEAD: nrpostatus = PobierzFakture(ekspdetail.Idrekordu, ekspdetail.Rekord_kod, out info); break;
                             default:
                                 info = $"Lokalizacja ({ekspdetail.Idtabeli}) nie jest obsługiwana!";
-                                nrpostatus = 3;
+                                nrpostatus = EKSPDETAIL_STATUS_BLAD;
                                 break;
                         }
                         // Only 2, 3 and 10 are expected from the export methods. Any other value
@@ -404,7 +404,7 @@ namespace GoNetEksport
                         // below.
                         switch (nrpostatus)
                         {
-                            case 2:
+                            case EKSPDETAIL_STATUS_WYEKSPORTOWANO:
                                 // Only the main database stores the link for the exported record
                                 // itself. Both the external id and code must be present, and
                                 // deleted records are never linked.
@@ -417,7 +417,7 @@ namespace GoNetEksport
                                 }
                                 // For orders (table 52), the external id and code are written back
                                 // onto the local order, whether or not the record is linked.
-                                if (ekspdetail.Idtabeli == 52)
+                                if (ekspdetail.Idtabeli == Tables.ZAMHEAD)
                                 {
                                     if ((exxid > 0) && (!string.IsNullOrEmpty(exxkod)))
                                     {
@@ -426,10 +426,10 @@ namespace GoNetEksport
                                 }
                                 nrposok++;
                                 break;
-                            case 3: break;
-                            case 10: break;
+                            case EKSPDETAIL_STATUS_BLAD: break;
+                            case EKSPDETAIL_STATUS_ANULOWANO_JUZ_ISTNIEJE: break;
                             default:
-                                status = 4;
+                                status = FieldValues.EKSPHEAD.STATUS.ZAKONCZONO_E;
                                 L?.Error($"Nieprawidłowy ({nrpostatus}) rezultat metody OnEksport!");
                                 break;
                         }
@@ -471,15 +471,15 @@ namespace GoNetEksport
                 // message.
                 switch (nrpostatus)
                 {
-                    case 2: if (!string.IsNullOrWhiteSpace(info)) L?.Info("  - " + info); break;
-                    case 3:
-                    case 4: status = 4; L?.Error("  - " + info); break;
-                    case 5:
-                    case 6:
-                    case 7:
-                    case 8:
-                    case 9:
-                    case 10: L?.Warning("  - " + info); if (status < 3) status = 3; break;
+                    case EKSPDETAIL_STATUS_WYEKSPORTOWANO: if (!string.IsNullOrWhiteSpace(info)) L?.Info("  - " + info); break;
+                    case EKSPDETAIL_STATUS_BLAD:
+                    case EKSPDETAIL_STATUS_BRAK_DANYCH: status = FieldValues.EKSPHEAD.STATUS.ZAKONCZONO_E; L?.Error("  - " + info); break;
+                    case EKSPDETAIL_STATUS_ANULOWANO:
+                    case EKSPDETAIL_STATUS_ANULOWANO_BLOKADA:
+                    case EKSPDETAIL_STATUS_ANULOWANO_ARC:
+                    case EKSPDETAIL_STATUS_ANULOWANO_USUNIETY:
+                    case EKSPDETAIL_STATUS_ANULOWANO_TIMEOUT:
+                    case EKSPDETAIL_STATUS_ANULOWANO_JUZ_ISTNIEJE: L?.Warning("  - " + info); if (status < FieldValues.EKSPHEAD.STATUS.ZAKONCZONO_W) status = FieldValues.EKSPHEAD.STATUS.ZAKONCZONO_W; break;
                 }
 
                 // The log collects one line per row, empty lines included. It is stored on the
@@ -578,7 +578,7 @@ namespace GoNetEksport
             // For external system 11, the first 8 characters of this program's version must match
             // the version of Soneta.Start.dll in the installation folder. The two length checks
             // before it keep the [..8] slices from throwing on shorter strings.
-            if (Ekspkonf.Idsystemout == 11)
+            if (Ekspkonf.Idsystemout == FieldValues.TYPPROGRAMU.ENOVA)
             {
                 if (!File.Exists(Path.Combine(Ekspkonf.Sciezka, "Soneta.Start.dll")))
                 {

@@ -53,20 +53,20 @@ namespace GoNetEksport
             if (r == null)
             {
                 info = $"nie znaleziono rekordu '{kod}'";
-                return 3;
+                return Consts.ExportCodes.EKSPDETAIL_STATUS_BLAD;
             }
             if (!sprawdz(r, out info))
             {
-                return 3;
+                return Consts.ExportCodes.EKSPDETAIL_STATUS_BLAD;
             }
             if (istnieje(r, out exxid, out exxkod))
             {
                 info = $"rekord '{kod}' już istnieje w systemie {SystemOut} ({exxkod})";
-                return 10;
+                return Consts.ExportCodes.EKSPDETAIL_STATUS_ANULOWANO_JUZ_ISTNIEJE;
             }
             exxid = dodaj(r, out exxkod);
             info = $"'{kod}' => {exxkod}";
-            return 2;
+            return Consts.ExportCodes.EKSPDETAIL_STATUS_WYEKSPORTOWANO;
         }
 
         public override bool SprawdzKontrahenta(Kontrahent k, out string err)
