@@ -279,8 +279,7 @@ namespace GoNetEksport
                     dictionary[parts[0]] = parts[1];
                 }
             }
-            string result = string.Join(Environment.NewLine, dictionary.Select(kvp => kvp.Key + "=" + kvp.Value));
-            return result;
+            return string.Join(Environment.NewLine, dictionary.Select(kvp => kvp.Key + "=" + kvp.Value));
         }
 
         /// <summary>
@@ -484,7 +483,7 @@ namespace GoNetEksport
 
                 // The log collects one line per row, empty lines included. It is stored on the
                 // order and sent to the author in the notifications.
-                log = log + (info) + "\r\n";
+                log = log + info + "\r\n";
             }
             statusinfo = $"Wyeksportowano {nrposok}/{ekspdetaile.Length}";
             return status;

@@ -529,7 +529,6 @@ namespace ZalleVia.DB {
     /// </summary>
     public bool GetObject<T>(string sql, out T? obj, IDbTransaction? t = null, params IDbDataParameter[] p) where T : new() {
       obj = default(T);
-      bool result = false;
       var trans = t ?? StartTransaction(false);
       try {
         using (var cmd = GetCommand(sql, trans, p)) {
@@ -546,7 +545,7 @@ namespace ZalleVia.DB {
           trans.Dispose();
         }
       }
-      return result;
+      return false;
     }
 
     public int GetObjectList<T>(string sql, out List<T>? obj, params IDbDataParameter[] p) where T : new() {

@@ -1,11 +1,11 @@
 namespace ZalleVia.Utils
 {
-  /// <summary>
-  /// Text helpers for "KEY=value" line lists, such as the extra settings of an export configuration.
-  /// </summary>
   public static class String {
   }
 
+  /// <summary>
+  /// Text helpers for "KEY=value" line lists, such as the extra settings of an export configuration.
+  /// </summary>
   public static class StringList {
     /// <summary>
     /// Returns the value of the first "key=value" line of a newline-separated list whose key equals
